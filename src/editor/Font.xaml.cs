@@ -1,0 +1,62 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace editor
+{
+    /// <summary>
+    /// Opens the font dialog for the text of BufTextBlockRect, which must be set before the button
+    /// click.
+    /// </summary>
+    class Font
+    {
+        public ContextMenu buttonContextMenu;
+        public TextBlockRect BufTextBlockRect;
+
+        public Font()
+        {
+
+
+  
+                buttonContextMenu = new ContextMenu();
+
+         
+        }
+        public void OnFontButtonClick(object sender, RoutedEventArgs e)
+        {
+            ShowFontDialog();
+        }
+
+
+        // Shows the Actual Font Dialog
+        private void ShowFontDialog()
+        {
+            FontChoos test = new FontChoos();
+
+            // The owner is the window titled "WPF app". If none has that title the dialog opens
+            // unowned; if several do, the last one wins.
+            for (int i = 0; i < App.Current.Windows.Count; i++)
+            {
+                
+                if (App.Current.Windows[i].Title == "WPF app" ) test.Owner = App.Current.Windows[i];                
+
+            }
+
+
+
+
+
+            // The dialog reads the properties of a new TextBox loaded with the item's text, not of
+            // the item itself.
+            BufTextBlockRect.BufTextBox = new TextBox();
+            BufTextBlockRect.BufTextBox.Text = BufTextBlockRect.TextMy;
+          
+
+            test.SetPropertiesFromObject(BufTextBlockRect.BufTextBox);
+            test.PreviewSampleText = BufTextBlockRect.BufTextBox.Text;
+            test.ShowDialog();
+        }
+
+    }
+
+
+}

@@ -1,0 +1,139 @@
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows;
+using System;
+
+
+
+
+
+
+
+namespace editor
+{
+    /// <summary>
+    /// Moves its DataContext item across the parent Canvas and drags attached arrows along.
+    /// </summary>
+    public class MyThumb : Thumb
+    {
+        public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(string), typeof(MyThumb), new UIPropertyMetadata(""));
+
+        public string Title
+        {
+            get { return (string)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+        public ContentControl designerItem;
+
+
+        public TextBlockRect textBlock;
+
+        private int _IdUIElemntCollection;
+
+        public int IdUIElemntCollection
+        {
+            get { return _IdUIElemntCollection; }
+            set { _IdUIElemntCollection = value; }
+        }
+
+
+        public MyThumb()
+        {
+            this.DragDelta += new DragDeltaEventHandler(this.MoveThumb_DragDelta);            
+            this.DragCompleted += MyThumb_DragCompleted; 
+        }
+
+        void MyThumb_DragCompleted(object sender, DragCompletedEventArgs e)
+        {
+               
+        }
+
+        public MyThumb(Point position)
+            : this()
+        {
+ 
+        }
+        public MyThumb(Point position, DragDeltaEventHandler dragDelta)
+            : this(position)
+        {
+ 
+
+        }
+        /// <summary>
+        /// Places the thumb itself, not the designer item.
+        /// </summary>
+        public void SetPosition(Point value)
+        {
+            Canvas.SetLeft(this, value.X);
+            Canvas.SetTop(this, value.Y);
+
+        }
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            // Title defaults to "", so the template text block is only overwritten when a title
+            // has been set.
+            if (Title != string.Empty)
+            {
+                TextBlock text = this.Template.FindName("tplTextBlock", this) as TextBlock;
+                if (text != null) text.Text = Title;
+            }
+        }
+
+
+
+
+
+        private void MoveThumb_DragDelta(object sender, DragDeltaEventArgs e)
+        {
+            designerItem = this.DataContext as ContentControl;
+            if (designerItem != null)
+            {
+                // Each axis is checked on its own, so a drag blocked at a side edge still lets
+                // vertical movement through. The bounds are strict: the item can never reach 0 or
+                // the far edge exactly.
+                double top1 = Canvas.GetTop(designerItem) + e.VerticalChange;
+                double left1 = Canvas.GetLeft(designerItem) + e.HorizontalChange;
+                var point = new Point(e.HorizontalChange, e.VerticalChange);
+                try 
+		        {	        
+                    // The parent is cast directly. If it is not a Canvas this throws before
+                    // anything moves, and the catch below ends the step.
+                    if (left1 > 0.0 && left1 + designerItem.ActualWidth < ((Canvas)designerItem.Parent).ActualWidth)
+                    {
+                        Canvas.SetLeft(designerItem, Canvas.GetLeft(designerItem) + point.X);
+                        if (textBlock != null)
+                        {
+                            textBlock.UpdateLinks(e.HorizontalChange, 0);
+                        }
+                    }
+                    if (top1 > 0.0 && top1 + designerItem.ActualHeight < ((Canvas)designerItem.Parent).ActualHeight)
+                    {
+                        Canvas.SetTop(designerItem, Canvas.GetTop(designerItem) + point.Y);
+                        textBlock = designerItem.Content as TextBlockRect;
+                        if (textBlock != null)
+                        {
+                            textBlock.UpdateLinks(0, e.VerticalChange);
+                        }
+                    }
+
+
+                    // Arrow heads are redrawn once, after both axes have moved the line end
+                    // points. Any exception in the step is discarded, so the drag keeps running.
+                    textBlock.UpdateLayoutMyArrow();
+		        }
+		        catch (Exception ed)
+		        {
+                    string text = ed.Message;
+		        }
+
+
+
+              
+
+            }
+        }
+
+
+    }
+}
