@@ -1,13 +1,74 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using System.Globalization;
+using System.Windows.Markup;
 
 namespace editor
 {
+    /// <summary>
+    /// The font dialog that Font opens for a shape's text: the system's font families and a
+    /// preview of PreviewSampleText in the selected one.
+    /// </summary>
+    public partial class FontChoos : Window
+    {
+        public FontChoos()
+        {
+            InitializeComponent();
+            List<FontFamilyListItem> items = new List<FontFamilyListItem>();
+            foreach (FontFamily family in Fonts.SystemFontFamilies)
+            {
+                items.Add(new FontFamilyListItem(family));
+            }
+            items.Sort();
+            fontFamilyList.ItemsSource = items;
+        }
+
+        public string PreviewSampleText
+        {
+            get { return previewTextBlock.Text; }
+            set { previewTextBlock.Text = value; }
+        }
+
+        /// <summary>
+        /// Shows the object's font: its family selected in the list, size, style and weight on
+        /// the preview.
+        /// </summary>
+        public void SetPropertiesFromObject(DependencyObject obj)
+        {
+            previewTextBlock.FontSize = (double)obj.GetValue(TextElement.FontSizeProperty);
+            previewTextBlock.FontStyle = (FontStyle)obj.GetValue(TextElement.FontStyleProperty);
+            previewTextBlock.FontWeight = (FontWeight)obj.GetValue(TextElement.FontWeightProperty);
+            string familyName = FontFamilyListItem.GetDisplayName((FontFamily)obj.GetValue(TextElement.FontFamilyProperty));
+            foreach (FontFamilyListItem item in fontFamilyList.Items)
+            {
+                if (item.ToString() == familyName)
+                {
+                    fontFamilyList.SelectedItem = item;
+                    fontFamilyList.ScrollIntoView(item);
+                }
+            }
+        }
+
+        void fontFamilyList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            FontFamilyListItem item = fontFamilyList.SelectedItem as FontFamilyListItem;
+            if (item != null)
+            {
+                previewTextBlock.FontFamily = item.FontFamily;
+            }
+        }
+
+        void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+    }
+
     /// <summary>
     /// Class used to store font face information.
     /// </summary>
@@ -69,4 +130,25 @@ namespace editor
         #endregion
     }
 
+    /// <summary>
+    /// Picks a name from a font family's names: the current UI culture's language, else en-us,
+    /// else the first one there is.
+    /// </summary>
+    internal static class NameDictionaryHelper
+    {
+        public static string GetDisplayName(LanguageSpecificStringDictionary nameDictionary)
+        {
+            string name;
+            if (nameDictionary.TryGetValue(XmlLanguage.GetLanguage(CultureInfo.CurrentUICulture.IetfLanguageTag), out name) ||
+                nameDictionary.TryGetValue(XmlLanguage.GetLanguage("en-us"), out name))
+            {
+                return name;
+            }
+            foreach (KeyValuePair<XmlLanguage, string> pair in nameDictionary)
+            {
+                return pair.Value;
+            }
+            return string.Empty;
+        }
+    }
 }
