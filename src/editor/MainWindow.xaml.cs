@@ -871,8 +871,9 @@ namespace editor
             }
 
             // Delete tool: removes every arrow attached to the clicked shape from whichever group
-            // holds it, then removes the shape itself. Remove on an item that is not in a group
-            // does nothing, so the extra calls for double arrows are harmless.
+            // holds it and from the arrow list of the shape at its other end, then removes the
+            // shape itself. Remove on an item that is not in a group does nothing, so the extra
+            // calls for double arrows are harmless.
             if (delete.IsChecked == true)
             {
                 if (e.Source.GetType() == typeof(ContentControl))
@@ -899,6 +900,7 @@ namespace editor
                                 }                          
                             
                             connectors.Children.Remove(textBlockRect.StartLines[count].streamGeometry);
+                            (textBlockRect.StartLines[count].endConrolRes?.Content as TextBlockRect)?.EndLines.Remove(textBlockRect.StartLines[count]);
                         }
 
                         for (int count = 0; count < textBlockRect.EndLines.Count; count++)
@@ -917,6 +919,7 @@ namespace editor
                                 connectors.Children.Remove(textBlockRect.EndLines[count].streamGeometryDoubleTouch);
                             }
                             connectors.Children.Remove(textBlockRect.EndLines[count].streamGeometry);
+                            (textBlockRect.EndLines[count].statrtConrolRes?.Content as TextBlockRect)?.StartLines.Remove(textBlockRect.EndLines[count]);
                         }
                         canvas1.Children.Remove(targetThumb);
                     }
@@ -953,6 +956,7 @@ namespace editor
                         }
                         
                         connectors.Children.Remove(textBlockRect.StartLines[count].streamGeometry);
+                        (textBlockRect.StartLines[count].endConrolRes?.Content as TextBlockRect)?.EndLines.Remove(textBlockRect.StartLines[count]);
                     }
 
                     for (int count = 0; count < textBlockRect.EndLines.Count; count++)
@@ -971,6 +975,7 @@ namespace editor
                             connectors.Children.Remove(textBlockRect.EndLines[count].streamGeometryDoubleTouch);
                         }
                         connectors.Children.Remove(textBlockRect.EndLines[count].streamGeometry);
+                        (textBlockRect.EndLines[count].statrtConrolRes?.Content as TextBlockRect)?.StartLines.Remove(textBlockRect.EndLines[count]);
                         
                     }
                 }

@@ -97,6 +97,7 @@ namespace editor
                 var point = new Point(e.HorizontalChange, e.VerticalChange);
                 try 
 		        {	        
+                    textBlock = designerItem.Content as TextBlockRect;
                     // The parent is cast directly. If it is not a Canvas this throws before
                     // anything moves, and the catch below ends the step.
                     if (left1 > 0.0 && left1 + designerItem.ActualWidth < ((Canvas)designerItem.Parent).ActualWidth)
@@ -110,7 +111,6 @@ namespace editor
                     if (top1 > 0.0 && top1 + designerItem.ActualHeight < ((Canvas)designerItem.Parent).ActualHeight)
                     {
                         Canvas.SetTop(designerItem, Canvas.GetTop(designerItem) + point.Y);
-                        textBlock = designerItem.Content as TextBlockRect;
                         if (textBlock != null)
                         {
                             textBlock.UpdateLinks(0, e.VerticalChange);
