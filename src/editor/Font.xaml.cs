@@ -32,12 +32,11 @@ namespace editor
         {
             FontChoos test = new FontChoos();
 
-            // The owner is the window titled "WPF app". If none has that title the dialog opens
-            // unowned; if several do, the last one wins.
+            // The owner is the MainWindow, found by its type since its title changes after Open.
             for (int i = 0; i < App.Current.Windows.Count; i++)
             {
                 
-                if (App.Current.Windows[i].Title == "WPF app" ) test.Owner = App.Current.Windows[i];                
+                if (App.Current.Windows[i] is MainWindow) test.Owner = App.Current.Windows[i];                
 
             }
 

@@ -1115,7 +1115,7 @@ namespace editor
         }
         /// <summary>
         /// Saves the encryption setting to a file named "config" in the current directory, which
-        /// LoadProperty reads at startup. This handler is attached to Checked only.
+        /// LoadProperty reads at startup. This handler is attached to both Checked and Unchecked.
         /// </summary>
         void MenuItem_Checked(object sender, RoutedEventArgs e)
         {
