@@ -46,17 +46,18 @@ namespace editor
             {
                 try
                 {
-                    writer = new StreamWriter(FD.FileName);
-                    if (Key_)
+                    using (writer = new StreamWriter(FD.FileName))
                     {
-                        writer.WriteLine(this.Key);
-                        writer.WriteLine(this.IV);
+                        if (Key_)
+                        {
+                            writer.WriteLine(this.Key);
+                            writer.WriteLine(this.IV);
+                        }
+                        else
+                        {                      
+                            writer.Write(text);
+                        }
                     }
-                    else
-                    {                      
-                        writer.Write(text);
-                    }
-                    writer.Close();
 
 
                 }
@@ -81,19 +82,20 @@ namespace editor
             {
                 try
                 {
-                    reader = new StreamReader(FD.FileName, System.Text.Encoding.GetEncoding(1251));
-                    Encoding encOriginal = reader.CurrentEncoding;
+                    using (reader = new StreamReader(FD.FileName, System.Text.Encoding.GetEncoding(1251)))
+                    {
+                        Encoding encOriginal = reader.CurrentEncoding;
 
-                    if (Key_)
-                    {
-                        Key = reader.ReadLine();
-                        IV = reader.ReadLine();
+                        if (Key_)
+                        {
+                            Key = reader.ReadLine();
+                            IV = reader.ReadLine();
+                        }
+                        else
+                        {
+                            text = reader.ReadToEnd();                       
+                        }
                     }
-                    else
-                    {
-                        text = reader.ReadToEnd();                       
-                    }
-                    reader.Close();
                 }
                 catch(Exception ex)
                 {

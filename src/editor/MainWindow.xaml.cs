@@ -127,7 +127,7 @@ namespace editor
             ((TextBlockRect)(arrayControls[4]).Content).LinkTo((((TextBlockRect)(arrayControls[1]).Content)), arrowIdentificator);
           
 
-            arrowIdentificator = new ArrowGeometry(new Point(Canvas.GetLeft(arrayControls[2]) + 10, Canvas.GetTop(arrayControls[4]) + 30),
+            arrowIdentificator = new ArrowGeometry(new Point(Canvas.GetLeft(arrayControls[2]) + 10, Canvas.GetTop(arrayControls[2]) + 30),
                                         new Point(Canvas.GetLeft(arrayControls[4]) + arrayControls[4].Width - 10, Canvas.GetTop(arrayControls[4]) + arrayControls[4].Height - 10), FillRule.Nonzero);
             arrowIdentificator.typeArrow = "Arrow";
             connectors.Children.Add(arrowIdentificator.lineGeometry);
@@ -651,12 +651,12 @@ namespace editor
             double offset = 3;
             TextBlockRect textBlockRect = new TextBlockRect();
             int count = canvas1.Children.Count;
-            // Starts at index 2 to skip the two arrow Paths. Every child from there on is expected
-            // to be a ContentControl.
+            // Starts at index 2 to skip the two arrow Paths. A child that is not a ContentControl,
+            // such as an open label editor, is passed over.
             for (int count2 = 2; count2 < count; count2++)
             {
                 ContentControl control = canvas1.Children[count2] as ContentControl;
-                TextBlockRect textBlockRect1 = control.Content as TextBlockRect;
+                TextBlockRect textBlockRect1 = control?.Content as TextBlockRect;
                 if (textBlockRect1 != null)
                 {
                     double left = Canvas.GetLeft(control);
@@ -692,8 +692,9 @@ namespace editor
         }
 
         /// <summary>
-        /// Offers to save when shapes exist. Cancel keeps the diagram; Yes or No then clears it. If
-        /// the save dialog is dismissed, the diagram is still cleared.
+        /// Offers to save when shapes exist. Cancel keeps the diagram; No clears it, and Yes clears
+        /// it once it is saved. If the save dialog is dismissed or the save fails, the diagram is
+        /// kept.
         /// </summary>
         void MenuItemNew_Click(object sender, RoutedEventArgs e)
         {
@@ -722,17 +723,18 @@ namespace editor
                         catch (Exception ex)
                         {
                             System.Windows.Forms.MessageBox.Show("Error: Could not read file from disk. Original error: " + ex.Message);
-
+                            return;
                         }
                     }
+                    else return;
                 }
             }
             ClearCanvasandConnectors();
         }
         /// <summary>
-        /// Removes every shape and every arrow geometry but keeps the two arrow Paths, which stay
-        /// at indexes 0 and 1. Nothing happens when no shape is present, even if stray geometries
-        /// remain.
+        /// Removes every shape, any open label editor and every arrow geometry but keeps the two
+        /// arrow Paths, which stay at indexes 0 and 1. Nothing happens when no shape is present,
+        /// even if stray geometries remain.
         /// </summary>
         private void ClearCanvasandConnectors()
         {
@@ -742,9 +744,9 @@ namespace editor
                 
                 for (int count1 = 0; count1 < count; count1++)
                 {
-                    // Always takes index 2, because each removal shifts the next shape down into
-                    // that slot.
-                    ContentControl control = canvas1.Children[2] as ContentControl;
+                    // Always takes index 2, because each removal shifts the next child down into
+                    // that slot. An open label editor is removed with the shapes.
+                    UIElement control = canvas1.Children[2];
                     if (control != null)
                     {
                         canvas1.Children.Remove(control);

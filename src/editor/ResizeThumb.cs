@@ -93,11 +93,11 @@ namespace editor
                         double zn3 = Math.Min(e.HorizontalChange, designerItem.ActualWidth - designerItem.MinWidth);
                         Canvas c2 = designerItem.Parent as Canvas;
                         if (Canvas.GetLeft(designerItem) + transformOrigin.X * zn3 >= 0 &&
-                           Canvas.GetLeft(designerItem) + transformOrigin.Y * zn3 + designerItem.Width - zn3 <= c2.ActualWidth)
+                           Canvas.GetLeft(designerItem) + transformOrigin.X * zn3 + designerItem.Width - zn3 <= c2.ActualWidth)
                         {
                             Canvas.SetLeft(designerItem, Canvas.GetLeft(designerItem) + transformOrigin.X * zn3);
                             designerItem.Width -= zn3;
-                            SetLinePoints(designerItem, 1 * transformOrigin.Y * zn3, 0, p, "left", s);
+                            SetLinePoints(designerItem, 1 * transformOrigin.X * zn3, 0, p, "left", s);
                         }
                         break;
                     case HorizontalAlignment.Right:
@@ -107,11 +107,11 @@ namespace editor
                         double zn4 = Math.Min(-e.HorizontalChange, designerItem.ActualWidth - designerItem.MinWidth);
                         Canvas c3 = designerItem.Parent as Canvas;
                         if (Canvas.GetLeft(designerItem) + transformOrigin.X * zn4 >= 0 &&
-                            Canvas.GetLeft(designerItem) + transformOrigin.Y * zn4 + designerItem.Width - zn4 <= c3.ActualWidth)
+                            Canvas.GetLeft(designerItem) + transformOrigin.X * zn4 + designerItem.Width - zn4 <= c3.ActualWidth)
                         {
                             Canvas.SetLeft(designerItem, Canvas.GetLeft(designerItem) + zn4 * transformOrigin.X);
                             designerItem.Width -= zn4;
-                            SetLinePoints(designerItem, -1 * transformOrigin.Y * zn4, 0, p, "right", s);
+                            SetLinePoints(designerItem, -1 * transformOrigin.X * zn4, 0, p, "right", s);
                         }
                         break;
                 }
