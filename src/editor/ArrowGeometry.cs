@@ -65,7 +65,6 @@ namespace editor
 
         internal void UpdateMyArrow()
         {
-            Vector lineStart = lineGeometry.EndPoint - lineGeometry.StartPoint;
             // Atan2 takes (dx, dy), not (dy, dx), so the angle is measured from +Y, the direction
             // the head is drawn in. For example, a line pointing right gives 90 and is rotated by
             // -90.

@@ -21,8 +21,6 @@ namespace editor
         private string text;
 
         AesCryptoServiceProvider aesCSP = new AesCryptoServiceProvider();
-   
-        private string STR;
 
         public Encrypt()
         {
@@ -84,8 +82,6 @@ namespace editor
                 {
                     using (reader = new StreamReader(FD.FileName, System.Text.Encoding.GetEncoding(1251)))
                     {
-                        Encoding encOriginal = reader.CurrentEncoding;
-
                         if (Key_)
                         {
                             Key = reader.ReadLine();

@@ -50,8 +50,6 @@ namespace editor
         /// </summary>
         ArrowGeometry arrowMyGeometry;
 
-        bool isAddNewLink = false;
-
         /// <summary>
         /// True between a mouse down that started an arrow and the matching mouse up. Mouse move
         /// reshapes the arrow only while this is set.
@@ -74,8 +72,7 @@ namespace editor
         /// </summary>
         void TestLoad()
         {
-            TextBlockRect textBlockRect = new TextBlockRect();
-            ContentControl element = new ContentControl();
+            TextBlockRect textBlockRect;
             ContentControl[] arrayControls=new ContentControl[5];
             for (int count = 1; count < 5; count++)
             {
@@ -169,7 +166,6 @@ namespace editor
             {
 
 
-                MenuItem item = new MenuItem();
                 ContentControl control = new ContentControl();
 
                 control.Padding = new Thickness(1d);
@@ -243,7 +239,6 @@ namespace editor
            
             DeselectAll();
             DelteTextBoxs();
-            redactor = new TextBlockRect();
             redactor = ((TextBlockRect)sender);
             ((TextBlockRect)sender).BufTextBox = new System.Windows.Controls.TextBox();
             ((TextBlockRect)sender).BufTextBox.KeyDown += new KeyEventHandler(InText_KeyDown);
@@ -292,7 +287,6 @@ namespace editor
         /// </summary>
         void ElementSaveToFile(object sender, RoutedEventArgs e)
         {
-            System.IO.StreamWriter file;
             // Create a file dialog instance and configure the name, filter and other properties
             System.Windows.Forms.SaveFileDialog dlg= new System.Windows.Forms.SaveFileDialog();
             dlg.Filter = "files (*.avg)|*.avg" + "|files (*.)|*.*"; ;
@@ -327,7 +321,6 @@ namespace editor
             XDocument xdoc = new XDocument();
             XElement libraryLoad = new XElement("library");
             xdoc.Add(libraryLoad);
-            Save save = new Save();
             int count1 = canvas1.Children.Count;
             for (int count = 1; count < count1; count++)
             {
@@ -647,9 +640,7 @@ namespace editor
         /// </summary>
         TextBlockRect getTextBlock(Point _Point)
         {
-            bool ckick = false;
             double offset = 3;
-            TextBlockRect textBlockRect = new TextBlockRect();
             int count = canvas1.Children.Count;
             // Starts at index 2 to skip the two arrow Paths. A child that is not a ContentControl,
             // such as an open label editor, is passed over.
@@ -797,7 +788,7 @@ namespace editor
                     DelteTextBoxs();
                     Control control = e.Source as Control;
                     control.SetValue(Selector.IsSelectedProperty, true);
-                    darg = new Point(e.GetPosition(canvas1).X, e.GetPosition(canvas1).Y);
+                    darg = e.GetPosition(canvas1);
                 }
                 if (e.Source.GetType() == typeof(Canvas))
                 {
@@ -1073,7 +1064,7 @@ namespace editor
                 }
                 // Resets the drag state so the next mouse down can start a new arrow.
                 arrowMyGeometry = null;
-                isLinkStarted = isAddNewLink = false;
+                isLinkStarted = false;
 
                 Mouse.OverrideCursor = null;
                 e.Handled = true;
@@ -1158,7 +1149,6 @@ namespace editor
             XDocument xdoc = new XDocument();
             XElement libraryLoad = new XElement("library");
             xdoc.Add(libraryLoad);
-            Save save = new Save();
             int count1 = canvas1.Children.Count;
             for (int count = 1; count < count1; count++)
             {
@@ -1372,9 +1362,6 @@ namespace editor
                     
                 if ((bool)contentPresenter.GetValue(Selector.IsSelectedProperty) == true)
                 {
-                    XDocument xdoc = new XDocument();
-                    XElement libraryLoad = new XElement("library");
-                    xdoc.Add(libraryLoad);
                     TextBlockRect textBlockRect = contentPresenter.Content as TextBlockRect;
                     string strClipboard = ElementToString(textBlockRect);
                    
@@ -1477,8 +1464,7 @@ namespace editor
         /// </summary>
         void MenuItem_Click_Сut(object sender, RoutedEventArgs e)
         {
-            ContentControl targetThumb = new ContentControl();
-            targetThumb = null;
+            ContentControl targetThumb = null;
             foreach (object item in canvas1.Children)
             {
                 ContentControl contentPresenter = item as ContentControl;

@@ -94,7 +94,6 @@ namespace editor
                 // the far edge exactly.
                 double top1 = Canvas.GetTop(designerItem) + e.VerticalChange;
                 double left1 = Canvas.GetLeft(designerItem) + e.HorizontalChange;
-                var point = new Point(e.HorizontalChange, e.VerticalChange);
                 try 
 		        {	        
                     textBlock = designerItem.Content as TextBlockRect;
@@ -102,7 +101,7 @@ namespace editor
                     // anything moves, and the catch below ends the step.
                     if (left1 > 0.0 && left1 + designerItem.ActualWidth < ((Canvas)designerItem.Parent).ActualWidth)
                     {
-                        Canvas.SetLeft(designerItem, Canvas.GetLeft(designerItem) + point.X);
+                        Canvas.SetLeft(designerItem, Canvas.GetLeft(designerItem) + e.HorizontalChange);
                         if (textBlock != null)
                         {
                             textBlock.UpdateLinks(e.HorizontalChange, 0);
@@ -110,7 +109,7 @@ namespace editor
                     }
                     if (top1 > 0.0 && top1 + designerItem.ActualHeight < ((Canvas)designerItem.Parent).ActualHeight)
                     {
-                        Canvas.SetTop(designerItem, Canvas.GetTop(designerItem) + point.Y);
+                        Canvas.SetTop(designerItem, Canvas.GetTop(designerItem) + e.VerticalChange);
                         if (textBlock != null)
                         {
                             textBlock.UpdateLinks(0, e.VerticalChange);
@@ -122,9 +121,8 @@ namespace editor
                     // points. Any exception in the step is discarded, so the drag keeps running.
                     textBlock.UpdateLayoutMyArrow();
 		        }
-		        catch (Exception ed)
+		        catch (Exception)
 		        {
-                    string text = ed.Message;
 		        }
 
 

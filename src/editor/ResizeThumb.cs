@@ -89,7 +89,6 @@ namespace editor
                     case HorizontalAlignment.Left:
                         p = new Point(Canvas.GetLeft(designerItem), Canvas.GetTop(designerItem));
                         s = new Point(designerItem.Width, designerItem.Height);
-                        p = new Point(Canvas.GetLeft(designerItem), Canvas.GetTop(designerItem));
                         double zn3 = Math.Min(e.HorizontalChange, designerItem.ActualWidth - designerItem.MinWidth);
                         Canvas c2 = designerItem.Parent as Canvas;
                         if (Canvas.GetLeft(designerItem) + transformOrigin.X * zn3 >= 0 &&
@@ -103,7 +102,6 @@ namespace editor
                     case HorizontalAlignment.Right:
                         p = new Point(Canvas.GetLeft(designerItem), Canvas.GetTop(designerItem));
                         s = new Point(designerItem.Width, designerItem.Height);
-                        p = new Point(Canvas.GetLeft(designerItem), Canvas.GetTop(designerItem));
                         double zn4 = Math.Min(-e.HorizontalChange, designerItem.ActualWidth - designerItem.MinWidth);
                         Canvas c3 = designerItem.Parent as Canvas;
                         if (Canvas.GetLeft(designerItem) + transformOrigin.X * zn4 >= 0 &&

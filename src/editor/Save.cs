@@ -1,9 +1,0 @@
-namespace editor
-{
-    /// <summary>
-    /// Created by SaveDiagram and MenuItem_Click; neither uses a member of it.
-    /// </summary>
-    class Save
-    {
-    }
-}
