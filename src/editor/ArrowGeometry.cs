@@ -31,9 +31,9 @@ namespace editor
             set { _typeArrow = value; }
         }
 
-        public ContentControl statrtConrolRes;
+        public ContentControl startControl;
 
-        public ContentControl endConrolRes;
+        public ContentControl endControl;
 
         public string lineGeometryStartPosition;
         public string lineGeometryEndPosition; 

@@ -35,7 +35,7 @@ namespace editor
         /// <summary>
         /// Canvas position where a selected shape was pressed in cursor mode.
         /// </summary>
-        Point darg;
+        Point dragStart;
         /// <summary>
         /// Shape whose label is being edited. InText_KeyDown writes the edited text back to it.
         /// </summary>
@@ -209,7 +209,7 @@ namespace editor
         /// Removes the label-editing TextBox of every shape that has one. The bound is re-read
         /// after each removal because the children list shrinks.
         /// </summary>
-        void DelteTextBoxs()
+        void DeleteTextBoxes()
         {
             int count1 = canvas1.Children.Count;
             for (int count = 1; count < count1; count++)
@@ -238,7 +238,7 @@ namespace editor
         {
            
             DeselectAll();
-            DelteTextBoxs();
+            DeleteTextBoxes();
             redactor = ((TextBlockRect)sender);
             ((TextBlockRect)sender).BufTextBox = new System.Windows.Controls.TextBox();
             ((TextBlockRect)sender).BufTextBox.KeyDown += new KeyEventHandler(InText_KeyDown);
@@ -267,7 +267,7 @@ namespace editor
         {
             if (e.Key == Key.Return)
             {
-                // Leaves BufTextBox on the shape set. DelteTextBoxs later finds the TextBox
+                // Leaves BufTextBox on the shape set. DeleteTextBoxes later finds the TextBox
                 // already gone from the canvas and just clears the reference.
                 redactor.TextMy = ((TextBox)sender).Text;
                
@@ -785,15 +785,15 @@ namespace editor
                 if (e.Source.GetType() == typeof(ContentControl))
                 {
                     DeselectAll();
-                    DelteTextBoxs();
+                    DeleteTextBoxes();
                     Control control = e.Source as Control;
                     control.SetValue(Selector.IsSelectedProperty, true);
-                    darg = e.GetPosition(canvas1);
+                    dragStart = e.GetPosition(canvas1);
                 }
                 if (e.Source.GetType() == typeof(Canvas))
                 {
                     DeselectAll();
-                    DelteTextBoxs();
+                    DeleteTextBoxes();
                 }
             }
 
@@ -893,7 +893,7 @@ namespace editor
                                 }                          
                             
                             connectors.Children.Remove(textBlockRect.StartLines[count].streamGeometry);
-                            (textBlockRect.StartLines[count].endConrolRes?.Content as TextBlockRect)?.EndLines.Remove(textBlockRect.StartLines[count]);
+                            (textBlockRect.StartLines[count].endControl?.Content as TextBlockRect)?.EndLines.Remove(textBlockRect.StartLines[count]);
                         }
 
                         for (int count = 0; count < textBlockRect.EndLines.Count; count++)
@@ -912,7 +912,7 @@ namespace editor
                                 connectors.Children.Remove(textBlockRect.EndLines[count].streamGeometryDoubleTouch);
                             }
                             connectors.Children.Remove(textBlockRect.EndLines[count].streamGeometry);
-                            (textBlockRect.EndLines[count].statrtConrolRes?.Content as TextBlockRect)?.StartLines.Remove(textBlockRect.EndLines[count]);
+                            (textBlockRect.EndLines[count].startControl?.Content as TextBlockRect)?.StartLines.Remove(textBlockRect.EndLines[count]);
                         }
                         canvas1.Children.Remove(targetThumb);
                     }
@@ -949,7 +949,7 @@ namespace editor
                         }
                         
                         connectors.Children.Remove(textBlockRect.StartLines[count].streamGeometry);
-                        (textBlockRect.StartLines[count].endConrolRes?.Content as TextBlockRect)?.EndLines.Remove(textBlockRect.StartLines[count]);
+                        (textBlockRect.StartLines[count].endControl?.Content as TextBlockRect)?.EndLines.Remove(textBlockRect.StartLines[count]);
                     }
 
                     for (int count = 0; count < textBlockRect.EndLines.Count; count++)
@@ -968,7 +968,7 @@ namespace editor
                             connectors.Children.Remove(textBlockRect.EndLines[count].streamGeometryDoubleTouch);
                         }
                         connectors.Children.Remove(textBlockRect.EndLines[count].streamGeometry);
-                        (textBlockRect.EndLines[count].statrtConrolRes?.Content as TextBlockRect)?.StartLines.Remove(textBlockRect.EndLines[count]);
+                        (textBlockRect.EndLines[count].startControl?.Content as TextBlockRect)?.StartLines.Remove(textBlockRect.EndLines[count]);
                         
                     }
                 }
@@ -1081,30 +1081,30 @@ namespace editor
          void delete_Checked(object sender, RoutedEventArgs e)
         {
             DeselectAll();
-            DelteTextBoxs();
+            DeleteTextBoxes();
         }
 
         void Arrow_Checked(object sender, RoutedEventArgs e)
         {
             DeselectAll();
-            DelteTextBoxs();
+            DeleteTextBoxes();
         }
 
         void ArrowDash_Checked(object sender, RoutedEventArgs e)
         {
             DeselectAll();
-            DelteTextBoxs();
+            DeleteTextBoxes();
         }
 
         void ArrowDoubleTouch_Checked(object sender, RoutedEventArgs e)
         { 
             DeselectAll();
-            DelteTextBoxs();
+            DeleteTextBoxes();
         }
         void Comentary_Checked(object sender, RoutedEventArgs e)
         {
             DeselectAll();
-            DelteTextBoxs();       
+            DeleteTextBoxes();       
         }
         /// <summary>
         /// Saves the encryption setting to a file named "config" in the current directory, which

@@ -28,12 +28,12 @@ namespace editor
 
         public TextBlockRect textBlock;
 
-        private int _IdUIElemntCollection;
+        private int _IdUIElementCollection;
 
-        public int IdUIElemntCollection
+        public int IdUIElementCollection
         {
-            get { return _IdUIElemntCollection; }
-            set { _IdUIElemntCollection = value; }
+            get { return _IdUIElementCollection; }
+            set { _IdUIElementCollection = value; }
         }
 
 

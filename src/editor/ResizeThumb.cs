@@ -125,10 +125,10 @@ namespace editor
         /// </summary>
         private void SetLinePoints(ContentControl designerItem, double p, double p_2, Point HandledPoint, string p_3, Point WidthHeight)
         {
-            TextBlockRect textBrock = designerItem.Content as TextBlockRect;
-            if (textBrock != null)
+            TextBlockRect textBlockRect = designerItem.Content as TextBlockRect;
+            if (textBlockRect != null)
             {
-                textBrock.setLinePoints(p, p_2,HandledPoint, p_3,WidthHeight);
+                textBlockRect.setLinePoints(p, p_2,HandledPoint, p_3,WidthHeight);
             }
         }
 

@@ -140,8 +140,8 @@ namespace editor
         {
             StartLines.Add(arrow);
             target.EndLines.Add(arrow);
-            arrow.statrtConrolRes = ParentMy;
-            arrow.endConrolRes = target.ParentMy;
+            arrow.startControl = ParentMy;
+            arrow.endControl = target.ParentMy;
             if (ParentMy != null)
             {
                 arrow.lineGeometryStartPosition = NearestSide(Bounds(), arrow.lineGeometry.StartPoint);
