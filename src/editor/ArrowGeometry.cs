@@ -49,10 +49,10 @@ namespace editor
         /// Both head geometries share the fill rule. They stay empty until UpdateMyArrow or
         /// UpdateDoubleTouch fills them.
         /// </summary>
-        public ArrowGeometry(Point point, Point point_2, FillRule fillRule)
+        public ArrowGeometry(Point startPoint, Point endPoint, FillRule fillRule)
         {
 
-            this.lineGeometry = new LineGeometry(point, point_2);
+            this.lineGeometry = new LineGeometry(startPoint, endPoint);
             this.streamGeometry = new StreamGeometry();
             this.streamGeometryDoubleTouch = new StreamGeometry();
             this.streamGeometry.FillRule = fillRule;            
@@ -101,25 +101,25 @@ namespace editor
 
             try
             {
-                Vector lineStart = lineGeometry.EndPoint - lineGeometry.StartPoint;
+                Vector line = lineGeometry.EndPoint - lineGeometry.StartPoint;
                 double radAngle = Math.Atan2(lineGeometry.EndPoint.X - lineGeometry.StartPoint.X, lineGeometry.EndPoint.Y - lineGeometry.StartPoint.Y);
                 double angle = 180 / Math.PI * radAngle;
                 // The double stroke sits 60% of the way back from the end. A line from (0,0) to
                 // (100,0) puts it at (40,0).
-                double rasst = 0.6;
+                double backFraction = 0.6;
 
                 using (StreamGeometryContext geometryContext = streamGeometryDoubleTouch.Open())
                 {
                     // Two 4-unit strokes 5 units apart, drawn level and then turned with the line.
-                    geometryContext.BeginFigure(new Point(lineGeometry.EndPoint.X - lineStart.X * rasst - 2, lineGeometry.EndPoint.Y - lineStart.Y * rasst), true, true);     // Start
-                    geometryContext.LineTo(new Point(lineGeometry.EndPoint.X - lineStart.X * rasst + 2, lineGeometry.EndPoint.Y - lineStart.Y * rasst), true, false);                             // Line
-                    geometryContext.BeginFigure(new Point(lineGeometry.EndPoint.X - lineStart.X * rasst - 2, lineGeometry.EndPoint.Y - lineStart.Y * rasst + 5), true, true);     // Start
-                    geometryContext.LineTo(new Point(lineGeometry.EndPoint.X - lineStart.X * rasst + 2, lineGeometry.EndPoint.Y - lineStart.Y * rasst + 5), true, false);                             // Line
+                    geometryContext.BeginFigure(new Point(lineGeometry.EndPoint.X - line.X * backFraction - 2, lineGeometry.EndPoint.Y - line.Y * backFraction), true, true);     // Start
+                    geometryContext.LineTo(new Point(lineGeometry.EndPoint.X - line.X * backFraction + 2, lineGeometry.EndPoint.Y - line.Y * backFraction), true, false);                             // Line
+                    geometryContext.BeginFigure(new Point(lineGeometry.EndPoint.X - line.X * backFraction - 2, lineGeometry.EndPoint.Y - line.Y * backFraction + 5), true, true);     // Start
+                    geometryContext.LineTo(new Point(lineGeometry.EndPoint.X - line.X * backFraction + 2, lineGeometry.EndPoint.Y - line.Y * backFraction + 5), true, false);                             // Line
                 }
 
                 // Rotates about the strokes' centre point on the line rather than the end point,
                 // so they stay on the line.
-                streamGeometryDoubleTouch.Transform = new RotateTransform(-angle, lineGeometry.EndPoint.X - lineStart.X * rasst, lineGeometry.EndPoint.Y - lineStart.Y * rasst);
+                streamGeometryDoubleTouch.Transform = new RotateTransform(-angle, lineGeometry.EndPoint.X - line.X * backFraction, lineGeometry.EndPoint.Y - line.Y * backFraction);
 
             }
          

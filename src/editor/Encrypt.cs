@@ -31,10 +31,10 @@ namespace editor
         }
 
         /// <summary>
-        /// With Key_ true it writes Key, then IV, on two lines; otherwise it writes text. Before
+        /// With isKey true it writes Key, then IV, on two lines; otherwise it writes text. Before
         /// any encryption or load, Key is null and the lines are empty.
         /// </summary>
-        public void Save_Dlg(bool Key_)
+        public void Save_Dlg(bool isKey)
         {
             StreamWriter writer;
             SaveFileDialog FD = new SaveFileDialog();
@@ -46,7 +46,7 @@ namespace editor
                 {
                     using (writer = new StreamWriter(FD.FileName))
                     {
-                        if (Key_)
+                        if (isKey)
                         {
                             writer.WriteLine(this.Key);
                             writer.WriteLine(this.IV);
@@ -68,7 +68,7 @@ namespace editor
 
         }
 
-        public void Load_Dlg(bool Key_)
+        public void Load_Dlg(bool isKey)
         {
 
             StreamReader reader;
@@ -82,7 +82,7 @@ namespace editor
                 {
                     using (reader = new StreamReader(FD.FileName, System.Text.Encoding.GetEncoding(1251)))
                     {
-                        if (Key_)
+                        if (isKey)
                         {
                             Key = reader.ReadLine();
                             IV = reader.ReadLine();

@@ -30,13 +30,13 @@ namespace editor
         // Shows the Actual Font Dialog
         private void ShowFontDialog()
         {
-            FontChoos test = new FontChoos();
+            FontChoos fontDialog = new FontChoos();
 
             // The owner is the MainWindow, found by its type since its title changes after Open.
             for (int i = 0; i < App.Current.Windows.Count; i++)
             {
                 
-                if (App.Current.Windows[i] is MainWindow) test.Owner = App.Current.Windows[i];                
+                if (App.Current.Windows[i] is MainWindow) fontDialog.Owner = App.Current.Windows[i];                
 
             }
 
@@ -50,9 +50,9 @@ namespace editor
             BufTextBlockRect.BufTextBox.Text = BufTextBlockRect.TextMy;
           
 
-            test.SetPropertiesFromObject(BufTextBlockRect.BufTextBox);
-            test.PreviewSampleText = BufTextBlockRect.BufTextBox.Text;
-            test.ShowDialog();
+            fontDialog.SetPropertiesFromObject(BufTextBlockRect.BufTextBox);
+            fontDialog.PreviewSampleText = BufTextBlockRect.BufTextBox.Text;
+            fontDialog.ShowDialog();
         }
 
     }

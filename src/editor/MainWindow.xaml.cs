@@ -116,27 +116,27 @@ namespace editor
             // Arrow end points are computed from Canvas.Left/Top, which are already set, so the
             // arrows do not depend on layout having run.
             canvas1.InvalidateVisual();
-            ArrowGeometry arrowIdentificator = new ArrowGeometry(new Point(Canvas.GetLeft(arrayControls[4]) + 10, Canvas.GetTop(arrayControls[4]) + 30),
+            ArrowGeometry arrow = new ArrowGeometry(new Point(Canvas.GetLeft(arrayControls[4]) + 10, Canvas.GetTop(arrayControls[4]) + 30),
                                         new Point(Canvas.GetLeft(arrayControls[1]) + 10, Canvas.GetTop(arrayControls[1]) + 30), FillRule.Nonzero);
-            arrowIdentificator.typeArrow = "Arrow";
-            connectors.Children.Add(arrowIdentificator.lineGeometry);
-            connectors.Children.Add(arrowIdentificator.streamGeometry);
-            ((TextBlockRect)(arrayControls[4]).Content).LinkTo((((TextBlockRect)(arrayControls[1]).Content)), arrowIdentificator);
+            arrow.typeArrow = "Arrow";
+            connectors.Children.Add(arrow.lineGeometry);
+            connectors.Children.Add(arrow.streamGeometry);
+            ((TextBlockRect)(arrayControls[4]).Content).LinkTo((((TextBlockRect)(arrayControls[1]).Content)), arrow);
           
 
-            arrowIdentificator = new ArrowGeometry(new Point(Canvas.GetLeft(arrayControls[2]) + 10, Canvas.GetTop(arrayControls[2]) + 30),
+            arrow = new ArrowGeometry(new Point(Canvas.GetLeft(arrayControls[2]) + 10, Canvas.GetTop(arrayControls[2]) + 30),
                                         new Point(Canvas.GetLeft(arrayControls[4]) + arrayControls[4].Width - 10, Canvas.GetTop(arrayControls[4]) + arrayControls[4].Height - 10), FillRule.Nonzero);
-            arrowIdentificator.typeArrow = "Arrow";
-            connectors.Children.Add(arrowIdentificator.lineGeometry);
-            connectors.Children.Add(arrowIdentificator.streamGeometry);
-            ((TextBlockRect)(arrayControls[2]).Content).LinkTo((((TextBlockRect)(arrayControls[4]).Content)), arrowIdentificator);
+            arrow.typeArrow = "Arrow";
+            connectors.Children.Add(arrow.lineGeometry);
+            connectors.Children.Add(arrow.streamGeometry);
+            ((TextBlockRect)(arrayControls[2]).Content).LinkTo((((TextBlockRect)(arrayControls[4]).Content)), arrow);
 
-            arrowIdentificator = new ArrowGeometry(new Point(Canvas.GetLeft(arrayControls[3]) + 30, Canvas.GetTop(arrayControls[3]) + 10),
+            arrow = new ArrowGeometry(new Point(Canvas.GetLeft(arrayControls[3]) + 30, Canvas.GetTop(arrayControls[3]) + 10),
                                         new Point(Canvas.GetLeft(arrayControls[4]) + arrayControls[4].Width - 30, Canvas.GetTop(arrayControls[4]) + arrayControls[4].Height - 10), FillRule.Nonzero);
-            arrowIdentificator.typeArrow = "Arrow";
-            connectors.Children.Add(arrowIdentificator.lineGeometry);
-            connectors.Children.Add(arrowIdentificator.streamGeometry);
-            ((TextBlockRect)(arrayControls[3]).Content).LinkTo((((TextBlockRect)(arrayControls[4]).Content)), arrowIdentificator);
+            arrow.typeArrow = "Arrow";
+            connectors.Children.Add(arrow.lineGeometry);
+            connectors.Children.Add(arrow.streamGeometry);
+            ((TextBlockRect)(arrayControls[3]).Content).LinkTo((((TextBlockRect)(arrayControls[4]).Content)), arrow);
         }
         /// <summary>
         /// Clears the selection on every ContentControl on the canvas. Controls without the
@@ -315,7 +315,7 @@ namespace editor
         /// arrow therefore appears twice, once under each shape. Loading reads only StartLines, so
         /// each arrow is rebuilt once.
         /// </summary>
-        private void SaveDiagram(string name_F)
+        private void SaveDiagram(string fileName)
         {
 
             XDocument xdoc = new XDocument();
@@ -413,11 +413,11 @@ namespace editor
                string res= encrypt.EncryptStringMain(s);
                System.Windows.Forms.MessageBox.Show("Шифрование выполнилось успешно.Сохраните ключ");
                encrypt.Save_Dlg(true);
-               File.WriteAllText(name_F, res);
+               File.WriteAllText(fileName, res);
             }
             else
             {
-                xdoc.Save(name_F);
+                xdoc.Save(fileName);
             }
           
         }
@@ -512,7 +512,7 @@ namespace editor
         /// Rebuilds shapes and arrows from saved XML. With clear set, the canvas is emptied first.
         /// The encryption menu state must match how the file was saved.
         /// </summary>
-        void LoadFile(string name_F, bool clear)
+        void LoadFile(string fileName, bool clear)
         {
             if (clear) ClearCanvasandConnectors();
             XDocument xdoc;
@@ -521,14 +521,14 @@ namespace editor
                Encrypt encrypt = new Encrypt();
                 System.Windows.Forms.MessageBox.Show("Укажите файл с ключом");
                encrypt.Load_Dlg(true);
-                string  coding = File.ReadAllText(name_F);
+                string  coding = File.ReadAllText(fileName);
                 string res = encrypt.DecryptString(coding);
                 xdoc = XDocument.Parse(res);
                 
             }
             else
             {
-                xdoc = XDocument.Load(name_F);
+                xdoc = XDocument.Load(fileName);
             }
 
             // The query is lazy and is enumerated twice below. Both passes re-read the same XML,
@@ -638,7 +638,7 @@ namespace editor
         /// at Left 100, Top 50, size 90x70, the point (102,80) matches its left edge. Points well
         /// inside the shape match nothing.
         /// </summary>
-        TextBlockRect getTextBlock(Point _Point)
+        TextBlockRect getTextBlock(Point point)
         {
             double offset = 3;
             int count = canvas1.Children.Count;
@@ -653,24 +653,24 @@ namespace editor
                     double left = Canvas.GetLeft(control);
                     double top = Canvas.GetTop(control);
 
-                    if (left - offset <= _Point.X && left + offset >= _Point.X &&
-                        top - offset <= _Point.Y && top + control.Height + offset >= _Point.Y)
+                    if (left - offset <= point.X && left + offset >= point.X &&
+                        top - offset <= point.Y && top + control.Height + offset >= point.Y)
                     {
                         return textBlockRect1;
                     }
-                    if (left - offset <= _Point.X && left + control.Width + offset >= _Point.X &&
-                        top - offset <= _Point.Y && top + offset >= _Point.Y)
+                    if (left - offset <= point.X && left + control.Width + offset >= point.X &&
+                        top - offset <= point.Y && top + offset >= point.Y)
                     {
                         return textBlockRect1;
                     }
 
-                    if (left + control.Width + offset >= _Point.X && left + control.Width - offset <= _Point.X &&
-                        top - offset <= _Point.Y && top + control.Height + offset >= _Point.Y)
+                    if (left + control.Width + offset >= point.X && left + control.Width - offset <= point.X &&
+                        top - offset <= point.Y && top + control.Height + offset >= point.Y)
                     {
                         return textBlockRect1;
                     }
-                    if (left - offset <= _Point.X && left + control.Width + offset >= _Point.X &&
-                        top + control.Height - offset <= _Point.Y && top + control.Height + offset >= _Point.Y)
+                    if (left - offset <= point.X && left + control.Width + offset >= point.X &&
+                        top + control.Height - offset <= point.Y && top + control.Height + offset >= point.Y)
                     {
                         return textBlockRect1;
                     }
@@ -818,9 +818,9 @@ namespace editor
 
                         arrowMyGeometry = new ArrowGeometry();
 
-                        var temp1 = e.GetPosition(canvas1);
+                        var pressPoint = e.GetPosition(canvas1);
 
-                        arrowMyGeometry.lineGeometry = new LineGeometry(temp1, temp1);
+                        arrowMyGeometry.lineGeometry = new LineGeometry(pressPoint, pressPoint);
                         // The dashed tool puts the line in the dashed group. Solid and double
                         // lines go to the filled group.
                         if (ArrowDash.IsChecked == true)
@@ -1502,11 +1502,11 @@ namespace editor
             {
                 // Windows-1251 is needed to read Cyrillic text saved in that code page; the
                 // default UTF-8 reader would garble it.
-                using (StreamReader bd = new StreamReader("help", Encoding.GetEncoding(1251)))
+                using (StreamReader reader = new StreamReader("help", Encoding.GetEncoding(1251)))
                 {
                     
                     Help help = new Help();
-                    help.richTextBox1.AppendText(bd.ReadToEnd());
+                    help.richTextBox1.AppendText(reader.ReadToEnd());
                     help.ShowDialog();
                 }
             }

@@ -92,14 +92,14 @@ namespace editor
                 // Each axis is checked on its own, so a drag blocked at a side edge still lets
                 // vertical movement through. The bounds are strict: the item can never reach 0 or
                 // the far edge exactly.
-                double top1 = Canvas.GetTop(designerItem) + e.VerticalChange;
-                double left1 = Canvas.GetLeft(designerItem) + e.HorizontalChange;
+                double newTop = Canvas.GetTop(designerItem) + e.VerticalChange;
+                double newLeft = Canvas.GetLeft(designerItem) + e.HorizontalChange;
                 try 
 		        {	        
                     textBlock = designerItem.Content as TextBlockRect;
                     // The parent is cast directly. If it is not a Canvas this throws before
                     // anything moves, and the catch below ends the step.
-                    if (left1 > 0.0 && left1 + designerItem.ActualWidth < ((Canvas)designerItem.Parent).ActualWidth)
+                    if (newLeft > 0.0 && newLeft + designerItem.ActualWidth < ((Canvas)designerItem.Parent).ActualWidth)
                     {
                         Canvas.SetLeft(designerItem, Canvas.GetLeft(designerItem) + e.HorizontalChange);
                         if (textBlock != null)
@@ -107,7 +107,7 @@ namespace editor
                             textBlock.UpdateLinks(e.HorizontalChange, 0);
                         }
                     }
-                    if (top1 > 0.0 && top1 + designerItem.ActualHeight < ((Canvas)designerItem.Parent).ActualHeight)
+                    if (newTop > 0.0 && newTop + designerItem.ActualHeight < ((Canvas)designerItem.Parent).ActualHeight)
                     {
                         Canvas.SetTop(designerItem, Canvas.GetTop(designerItem) + e.VerticalChange);
                         if (textBlock != null)

@@ -188,7 +188,7 @@ namespace editor
         /// Called after a resize. The new border is read from ParentMy, so the offsets and the old
         /// bounds are not needed: each attached end is put back on its side of the new border.
         /// </summary>
-        public void setLinePoints(double p, double p_2, Point oldPosition, string edge, Point oldSize)
+        public void setLinePoints(double dx, double dy, Point oldPosition, string edge, Point oldSize)
         {
             Rect bounds = Bounds();
             foreach (ArrowGeometry arrow in StartLines)
