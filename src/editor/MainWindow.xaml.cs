@@ -239,24 +239,25 @@ namespace editor
            
             DeselectAll();
             DeleteTextBoxes();
-            redactor = ((TextBlockRect)sender);
-            ((TextBlockRect)sender).BufTextBox = new System.Windows.Controls.TextBox();
-            ((TextBlockRect)sender).BufTextBox.KeyDown += new KeyEventHandler(InText_KeyDown);
-            ((TextBlockRect)sender).BufTextBox.Text = ((TextBlockRect)sender).TextMy;
+            TextBlockRect textBlockRect = (TextBlockRect)sender;
+            redactor = textBlockRect;
+            textBlockRect.BufTextBox = new System.Windows.Controls.TextBox();
+            textBlockRect.BufTextBox.KeyDown += new KeyEventHandler(InText_KeyDown);
+            textBlockRect.BufTextBox.Text = textBlockRect.TextMy;
             
-            ((TextBlockRect)sender).BufTextBox.TextWrapping =  TextWrapping.Wrap;
-            ((TextBlockRect)sender).BufTextBox.Width = ((TextBlockRect)sender).ActualWidth + 2;
-            ((TextBlockRect)sender).BufTextBox.Height = ((TextBlockRect)sender).ActualHeight + 2;
-            ((TextBlockRect)sender).BufTextBox.SelectionStart = ((TextBlockRect)sender).BufTextBox.Text.Length;
+            textBlockRect.BufTextBox.TextWrapping =  TextWrapping.Wrap;
+            textBlockRect.BufTextBox.Width = textBlockRect.ActualWidth + 2;
+            textBlockRect.BufTextBox.Height = textBlockRect.ActualHeight + 2;
+            textBlockRect.BufTextBox.SelectionStart = textBlockRect.BufTextBox.Text.Length;
             // The position comes from the owning ContentControl (ParentMy), because the inner
             // shape itself has no Canvas.Left/Top.
-            Canvas.SetLeft(((TextBlockRect)sender).BufTextBox, Canvas.GetLeft(((TextBlockRect)sender).ParentMy) - 1);
-            Canvas.SetTop(((TextBlockRect)sender).BufTextBox, Canvas.GetTop(((TextBlockRect)sender).ParentMy) - 1);
+            Canvas.SetLeft(textBlockRect.BufTextBox, Canvas.GetLeft(textBlockRect.ParentMy) - 1);
+            Canvas.SetTop(textBlockRect.BufTextBox, Canvas.GetTop(textBlockRect.ParentMy) - 1);
           
-            canvas1.Children.Add(((TextBlockRect)sender).BufTextBox);
+            canvas1.Children.Add(textBlockRect.BufTextBox);
             // Focus is deferred to ContextIdle so the TextBox has been added and laid out before
             // it takes the keyboard. Focusing it immediately may not stick.
-            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, new Action(delegate { Keyboard.Focus(((TextBlockRect)sender).BufTextBox); }));
+            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, new Action(delegate { Keyboard.Focus(textBlockRect.BufTextBox); }));
         }
         
         /// <summary>
@@ -289,7 +290,7 @@ namespace editor
         {
             // Create a file dialog instance and configure the name, filter and other properties
             System.Windows.Forms.SaveFileDialog dlg= new System.Windows.Forms.SaveFileDialog();
-            dlg.Filter = "files (*.avg)|*.avg" + "|files (*.)|*.*"; ;
+            dlg.Filter = "files (*.avg)|*.avg" + "|files (*.)|*.*";
             dlg.RestoreDirectory = true;
 
 
@@ -457,7 +458,7 @@ namespace editor
         {
             
             System.Windows.Forms.SaveFileDialog dlg = new System.Windows.Forms.SaveFileDialog();
-            dlg.Filter = "files (*.png)|*.png" + "|files (*.)|*.*"; ;
+            dlg.Filter = "files (*.png)|*.png" + "|files (*.)|*.*";
             dlg.RestoreDirectory = true;
 
 
@@ -488,7 +489,7 @@ namespace editor
             System.Windows.Forms.OpenFileDialog myFileDialog = new System.Windows.Forms.OpenFileDialog();
 
             myFileDialog.RestoreDirectory = true;
-            myFileDialog.Filter = "files (*.avg)|*.avg" + "|files (*.)|*.*"; ;
+            myFileDialog.Filter = "files (*.avg)|*.avg" + "|files (*.)|*.*";
             if (myFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 try
@@ -1135,7 +1136,7 @@ namespace editor
                 XDocument load_params = XDocument.Load("config");
                 var query_params = from xml in load_params.Descendants("encrypt")
                                    select xml;
-                System.Xml.Linq.XElement element = query_params.SingleOrDefault();
+                XElement element = query_params.SingleOrDefault();
                 bool isEncrypt = (bool)element;
                 encryptMenu.IsChecked = isEncrypt;
             }
@@ -1360,7 +1361,7 @@ namespace editor
                 {
                  
                     
-                if ((bool)contentPresenter.GetValue(Selector.IsSelectedProperty) == true)
+                if ((bool)contentPresenter.GetValue(Selector.IsSelectedProperty))
                 {
                     TextBlockRect textBlockRect = contentPresenter.Content as TextBlockRect;
                     string strClipboard = ElementToString(textBlockRect);
@@ -1386,8 +1387,8 @@ namespace editor
             if (contentTextblock != null)
             {
                 XElement element = new XElement("TextBlockRect");
-                element.Add(new XElement("ParentLeft", Canvas.GetLeft((contentTextblock.ParentMy))));
-                element.Add(new XElement("ParentTop", Canvas.GetTop((contentTextblock.ParentMy))));
+                element.Add(new XElement("ParentLeft", Canvas.GetLeft(contentTextblock.ParentMy)));
+                element.Add(new XElement("ParentTop", Canvas.GetTop(contentTextblock.ParentMy)));
                 element.Add(new XElement("ParentActualHeight", contentTextblock.ParentMy.ActualHeight));
                 element.Add(new XElement("ParentActualWidth", contentTextblock.ParentMy.ActualWidth));
                 element.Add(new XElement("ParentTextMy", contentTextblock.TextMy));
@@ -1472,7 +1473,7 @@ namespace editor
                 {
                
                     
-                if ((bool)contentPresenter.GetValue(Selector.IsSelectedProperty) == true)
+                if ((bool)contentPresenter.GetValue(Selector.IsSelectedProperty))
                 {
                 targetThumb = contentPresenter; 
                
