@@ -815,7 +815,7 @@ namespace editor
                     if (!isLinkStarted && arrowMyGeometry == null)
                     {
 
-                        #region Begin new ArrowMyGeometry
+                        #region Begin new ArrowGeometry
 
                         arrowMyGeometry = new ArrowGeometry();
 
